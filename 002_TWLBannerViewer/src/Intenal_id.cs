@@ -1,0 +1,7 @@
+using System.Windows.Forms;
+
+public struct Intenal_id
+{
+    public TextBox DSiIndex;
+    public TextBox DSIndex;
+}
