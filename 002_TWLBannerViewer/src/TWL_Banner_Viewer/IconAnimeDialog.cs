@@ -1516,7 +1516,7 @@ namespace TWL_Banner_Viewer
                 oldworkFolderPath = Form1.workFolderPath;
                 Form1.workFolderPath = Path.GetDirectoryName(dragedFile.FullName);
                 filename = Path.GetFileName(dragedFile.FullName);
-                Form1.workFolderPath = Form1.workFolderPath + "\\";
+                Form1.workFolderPath = Form1.workFolderPath + Path.DirectorySeparatorChar;
 
                 if (File.Exists(oldworkFolderPath + Form1.outputBin))
                 {
@@ -1595,7 +1595,7 @@ namespace TWL_Banner_Viewer
                     oldworkFolderPath = Form1.workFolderPath;
                     Form1.workFolderPath = Path.GetDirectoryName(openNceDialog.FileName);
                     filename = Path.GetFileName(openNceDialog.FileName);
-                    Form1.workFolderPath = Form1.workFolderPath + "\\";
+                    Form1.workFolderPath = Form1.workFolderPath + Path.DirectorySeparatorChar;
                     if (File.Exists(oldworkFolderPath + Form1.outputBin))
                     {
                         if (File.Exists(Form1.workFolderPath + Form1.outputBin)) File.Delete(Form1.workFolderPath + Form1.outputBin);
