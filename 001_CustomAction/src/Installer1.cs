@@ -60,7 +60,7 @@ namespace CustomAction
 				MessageBoxIcon.Question		// ダイアログボックスに表示するアイコン
 				))
 			{
-				string pass = dir + "\\TWL Banner Viewer.exe";
+				string pass = System.IO.Path.Combine(dir, "TWL Banner Viewer.exe");
 				System.Diagnostics.Process.Start(pass);
 			}
 		}
