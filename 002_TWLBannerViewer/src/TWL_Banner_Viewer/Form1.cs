@@ -255,6 +255,8 @@ namespace TWL_Banner_Viewer
             IconAnimeDialog iconAnimeDialog = new IconAnimeDialog();
             iconAnimeDialog.form1 = this;
             iconAnimeDialog.ShowDialog();
+            //ダイアログは Dispose で閉じるため、Mono ではこのウインドウが無効のまま残る
+            this.Enabled = true;
         }
 
         //////////////////////////////////////////////////////////////////////////////
