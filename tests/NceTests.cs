@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using TWL_Banner_Viewer;
+using Xunit;
+
+namespace TWLBannerViewer.Tests
+{
+    public class NceTests
+    {
+        [Fact]
+        public void ImportedNceShowsItsFramesAndApplyWritesThemLeavingItsFolderClean()
+        {
+            string folder = Data.NewFolder();
+            string nceFolder = Data.NewFolder();
+            byte[] opened = Data.Banner(2, new ushort[] { 10, 20 | 1 << 8 }, 0);
+            string bnr = Data.Save(folder, "two.bnr", opened);
+            //.nce はサブバナーと同じ配置 (ヘッダ 0x20 バイト + キャラ・パレット・シーケンス)
+            byte[] source = Data.Banner(4, new ushort[] { 30 | 3 << 8, 40, 50 | 2 << 8 }, 0x0100);
+            byte[] nce = new byte[0x11A0];
+            Array.Copy(source, Data.CellPos, nce, 0x20, nce.Length - 0x20);
+            string ncePath = Data.Save(nceFolder, "anim.nce", nce);
+            string saved = Path.Combine(folder, "saved.bnr");
+            List<string> messages = new List<string>();
+            Bitmap[] byButton = null, byDrop = null;
+            EditorTests.Edit(bnr, form1 => Ui.Click(form1, "saveAsToolStripMenuItem"),
+                EditorTests.Editor(d =>
+                {
+                    Ui.Drop(d, "button1_DragDrop", ncePath);
+                    byDrop = EditorTests.Frames(d);
+                    ((Button)Ui.Field(typeof(IconAnimeDialog), d, "button1")).PerformClick();
+                    byButton = EditorTests.Frames(d);
+                    d.applyBtn.PerformClick();
+                }),
+                Ui.Message(DialogResult.Yes, messages), Ui.Message(DialogResult.Yes, messages), Ui.File(ncePath),
+                Ui.File(saved));
+
+            Assert.Equal(new[] { Ui.MessageText(15), Ui.MessageText(15) }, messages);
+            foreach (Bitmap[] frames in new[] { byDrop, byButton })
+            {
+                for (int f = 0; f < 4; f++) EditorTests.AssertFrame(frames[f], (x, y) => (x + y + f) % 16, c => Data.Rgb(Data.Get(source, Data.PaletPos + 2 * c)));
+                Assert.Null(frames[4]);
+            }
+            Assert.Equal(new[] { ncePath }, Directory.GetFiles(nceFolder));
+            byte[] result = File.ReadAllBytes(saved);
+            ApplyTests.AssertBanner(result, opened);
+            Assert.Equal(new ArraySegment<byte>(source, Data.CellPos, 0x800), new ArraySegment<byte>(result, Data.CellPos, 0x800));
+            Assert.Equal(new[] { 30 | 3 << 8, 40, 50 | 2 << 8, 0x0100 }, ApplyTests.Sequence(result, 4));
+        }
+
+        [Fact]
+        public void DroppingAFileThatIsNotAnNceShowsMessage6()
+        {
+            string folder = Data.NewFolder();
+            string bnr = Data.Save(folder, "two.bnr", Data.Banner(2, new ushort[] { 10, 20 | 1 << 8 }, 0));
+            string text = Data.Save(folder, "anim.txt", new byte[0x11A0]);
+            List<string> messages = new List<string>();
+            Bitmap[] frames = null;
+            EditorTests.Edit(bnr, null,
+                EditorTests.Editor(d =>
+                {
+                    Ui.Drop(d, "button1_DragDrop", text);
+                    frames = EditorTests.Frames(d);
+                    d.cancelBtn.PerformClick();
+                }),
+                Ui.Message(DialogResult.Yes, messages), Ui.Message(DialogResult.OK, messages));
+
+            Assert.Equal(new[] { Ui.MessageText(15), Ui.MessageText(6) }, messages);
+            Assert.Null(frames[2]);
+        }
+    }
+}
