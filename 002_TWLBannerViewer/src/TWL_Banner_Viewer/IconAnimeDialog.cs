@@ -1845,6 +1845,7 @@ namespace TWL_Banner_Viewer
                     )
                     )
                 {
+                    Array.Copy(Form1.character[(i > 1) ? (i - 2) : i].nbpData, Form1.character[i - 1].nbpData, 32); //拒否したパレットを隣のキャラの (元の) パレットに戻す
                     File.Delete(bmpFilePath);
                     File.Delete(nbfcFilePath);
                     File.Delete(nbfpFilePath);
