@@ -194,10 +194,8 @@ namespace TWL_Banner_Viewer
         //
         //  引数      : fileName　バナーファイル名
         //
-        //  返値      : true 成功 / false TWL バナーではない
-        //
         //////////////////////////////////////////////////////////////////////////////
-        private bool OpenBanner(string fileName)
+        private void OpenBanner(string fileName)
         {
             byte[] bnr = File.ReadAllBytes(fileName);
             byte[] bin = new byte[(int)sub_bnr_format.file_size];
@@ -205,7 +203,7 @@ namespace TWL_Banner_Viewer
             if ((bnr.Length != (int)twl_bnr_format.file_size) || (BitConverter.ToUInt16(bnr, 0) != 0x0103))
             {
                 DisplayWarningMessage(fileName, 1, 1, "", "OpenBanner");
-                return false;
+                return;
             }
             File.WriteAllBytes(workFolderPath + tWLBnrFile, bnr);
             //キャラ・パレット・シーケンスはサブバナーと同じ並び (ヘッダ分ずらす)
@@ -217,7 +215,6 @@ namespace TWL_Banner_Viewer
             this.Text = "TWL Banner Viewer - " + Path.GetFileName(fileName);
             saveAsToolStripMenuItem.Enabled = true;
             iconSequenceEditorToolStripMenuItem.Enabled = true;
-            return true;
         }
 
         //////////////////////////////////////////////////////////////////////////////
