@@ -49,13 +49,18 @@ namespace TWLBannerViewer.Tests
         // キャラデータ (8x8 タイル、下位 4bit が左) の画素
         public static int Pixel(byte[] data, int pos, int x, int y)
         {
-            int b = data[pos + ((y / 8) * 4 + x / 8) * 32 + (y % 8) * 4 + (x % 8) / 2];
+            int b = data[pos + Index(x, y)];
             return (x % 2 == 0) ? b & 0xF : b >> 4;
         }
 
         static void SetPixel(byte[] data, int pos, int x, int y, int col)
         {
-            data[pos + ((y / 8) * 4 + x / 8) * 32 + (y % 8) * 4 + (x % 8) / 2] |= (byte)((x % 2 == 0) ? col : col << 4);
+            data[pos + Index(x, y)] |= (byte)((x % 2 == 0) ? col : col << 4);
+        }
+
+        static int Index(int x, int y)
+        {
+            return ((y / 8) * 4 + x / 8) * 32 + (y % 8) * 4 + (x % 8) / 2;
         }
 
         public static void Put(byte[] data, int pos, int value)

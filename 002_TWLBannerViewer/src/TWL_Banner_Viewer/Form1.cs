@@ -342,12 +342,16 @@ namespace TWL_Banner_Viewer
         //////////////////////////////////////////////////////////////////////////////
         public void CreatePalet(ref SolidBrush[] palet, int paletNum)
         {
-            int bgr;
             for (int col = 0; col < paletNum; col++)
             {
-                bgr = paletData[2 * col] | (paletData[2 * col + 1] << 8);
-                palet[col] = new SolidBrush(Color.FromArgb((bgr & 0x1F) << 3, ((bgr >> 5) & 0x1F) << 3, ((bgr >> 10) & 0x1F) << 3));
+                palet[col] = new SolidBrush(BGR555ToColor(BitConverter.ToUInt16(paletData, 2 * col)));
             }
+        }
+
+        //BGR555 (赤 = bit 0-4) の色
+        private static Color BGR555ToColor(int bgr)
+        {
+            return Color.FromArgb((bgr & 0x1F) << 3, ((bgr >> 5) & 0x1F) << 3, ((bgr >> 10) & 0x1F) << 3);
         }
 
         //////////////////////////////////////////////////////////////////////////////
@@ -379,7 +383,8 @@ namespace TWL_Banner_Viewer
         //////////////////////////////////////////////////////////////////////////////
         public void CreateBmpFileFromCharacterData(ref byte[] ImageData, int i)
         {
-            int x, y, col, bgr;
+            int x, y, col;
+            Color color;
 
             Array.Clear(ImageData, 0, ImageData.Length);
             ImageData[0] = (byte)'B';
@@ -395,10 +400,10 @@ namespace TWL_Banner_Viewer
             BitConverter.GetBytes(16).CopyTo(ImageData, 46);          //色数
             for (col = 0; col < 16; col++)
             {
-                bgr = character[i].nbpData[2 * col] | (character[i].nbpData[2 * col + 1] << 8);
-                ImageData[54 + 4 * col] = (byte)(((bgr >> 10) & 0x1F) << 3);
-                ImageData[55 + 4 * col] = (byte)(((bgr >> 5) & 0x1F) << 3);
-                ImageData[56 + 4 * col] = (byte)((bgr & 0x1F) << 3);
+                color = BGR555ToColor(BitConverter.ToUInt16(character[i].nbpData, 2 * col));
+                ImageData[54 + 4 * col] = color.B;
+                ImageData[55 + 4 * col] = color.G;
+                ImageData[56 + 4 * col] = color.R;
             }
             for (y = 0; y < 32; y++)
             {
