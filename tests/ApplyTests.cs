@@ -67,7 +67,16 @@ namespace TWLBannerViewer.Tests
         {
             string folder = Data.NewFolder();
             string bnr = Data.Save(folder, "three.bnr", Data.Banner(3, new ushort[] { 5 | 2 << 8, 6, 7 | 1 << 8 | 0x4000 }, 0));
-            EditorTests.Edit(bnr, null, EditorTests.Editor(d => d.applyBtn.PerformClick()));
+            //ファイル選択を取り消した上書き・挿入は編集ではない (シーケンスを既定に戻さない)
+            Action<Form> cancel = form => form.DialogResult = DialogResult.Cancel;
+            EditorTests.Edit(bnr, null,
+                EditorTests.Editor(d =>
+                {
+                    Ui.Click(d, "overWriteToolStripMenuItem");
+                    Ui.Click(d, "insertToolStripMenuItem");
+                    d.applyBtn.PerformClick();
+                }),
+                cancel, cancel);
 
             Assert.False(Form1.isChangedFromSave);
             Assert.Equal(File.ReadAllBytes(bnr), File.ReadAllBytes(Form1.workFolderPath + Form1.tWLBnrFile));
@@ -95,25 +104,44 @@ namespace TWLBannerViewer.Tests
             Assert.Equal(File.ReadAllBytes(bnr), File.ReadAllBytes(Form1.workFolderPath + Form1.tWLBnrFile));
         }
 
-        [Fact]
-        public void AConverterErrorIsShownAsMessage0()
+        // Apply がコンバータのエラー (メッセージ 0) で失敗すると、エディタは開いたままで、Cancel で元のバナーに戻る
+        static void AssertFailedApplyKeepsTheBanner(byte[] opened, string bnr, Action<IconAnimeDialog> beforeApply, Action<Form> sequenceEditor, string function, string detail)
         {
-            string folder = Data.NewFolder();
-            string bnr = Data.Save(folder, "two.bnr", Data.Banner(2, new ushort[] { 10, 20 | 1 << 8 }, 0));
             List<string> messages = new List<string>();
             string caption = null;
-            EditorTests.Edit(bnr, null,
+            bool open = false;
+            List<Action<Form>> steps = new List<Action<Form>>
+            {
                 EditorTests.Editor(d =>
                 {
-                    d.button9.PerformClick();
+                    beforeApply(d);
                     d.applyBtn.PerformClick();
-                }),
-                SequenceEditorTests.Answer("loop", new[] { "20 0", "20 5" }, "okBtn"),
-                form => { caption = form.Text; Ui.Message(DialogResult.OK, messages)(form); });
+                    open = !d.IsDisposed;
+                    d.cancelBtn.PerformClick();
+                })
+            };
+            if (sequenceEditor != null) steps.Add(sequenceEditor);
+            steps.Add(form => { caption = form.Text; Ui.Message(DialogResult.OK, messages)(form); });
+            EditorTests.Edit(bnr, null, steps.ToArray());
 
             Assert.StartsWith(Ui.MessageText(0), messages[0]);
-            Assert.Contains("frame 5", messages[0]);
-            Assert.Contains("CreateOutputBinFile", caption);
+            Assert.Contains(detail, messages[0]);
+            Assert.Contains(function, caption);
+            Assert.True(open);
+            Assert.Equal(opened, File.ReadAllBytes(Form1.workFolderPath + Form1.tWLBnrFile));
+        }
+
+        [Fact]
+        public void AConverterErrorIsShownAsMessage0AndTheBannerIsKept()
+        {
+            string folder = Data.NewFolder();
+            byte[] opened = Data.Banner(2, new ushort[] { 10, 20 | 1 << 8 }, 0);
+            string bnr = Data.Save(folder, "two.bnr", opened);
+            //シーケンスが無いフレームを使う: output.bin が作れない
+            AssertFailedApplyKeepsTheBanner(opened, bnr, d => d.button9.PerformClick(),
+                SequenceEditorTests.Answer("loop", new[] { "20 0", "20 5" }, "okBtn"), "CreateOutputBinFile", "frame 5");
+            //開いたバナーが消えた: TWL バナーが作れない
+            AssertFailedApplyKeepsTheBanner(opened, bnr, d => File.Delete(bnr), null, "CreateTWLBnr", bnr);
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using TWL_Banner_Viewer;
 using Xunit;
@@ -48,6 +49,43 @@ namespace TWLBannerViewer.Tests
             ApplyTests.AssertBanner(result, opened);
             Assert.Equal(new ArraySegment<byte>(source, Data.CellPos, 0x800), new ArraySegment<byte>(result, Data.CellPos, 0x800));
             Assert.Equal(new[] { 30 | 3 << 8, 40, 50 | 2 << 8, 0x0100 }, ApplyTests.Sequence(result, 4));
+        }
+
+        [Fact]
+        public void AnNceTheConverterRefusesLeavesTheWorkFilesAndTheEditedFrames()
+        {
+            string folder = Data.NewFolder();
+            string nceFolder = Data.NewFolder();
+            byte[] opened = Data.Banner(2, new ushort[] { 10, 20 | 1 << 8 }, 0);
+            string bnr = Data.Save(folder, "two.bnr", opened);
+            string bmp = Data.Save(folder, "new.bmp", Data.Bmp(32, 4, (x, y) => x / 2, c => Data.Rgb(Data.Get(opened, Data.PaletPos + 2 * c))));
+            string ncePath = Data.Save(nceFolder, "bad.nce", new byte[100]);
+            string saved = Path.Combine(folder, "saved.bnr");
+            List<string> messages = new List<string>();
+            List<string> workFiles = new List<string>();
+            Action kept = () => workFiles.Add(string.Join(" ", new[] { Form1.outputXml, Form1.outputBin }.Where(f => File.Exists(Form1.workFolderPath + f))));
+            EditorTests.Edit(bnr, form1 => Ui.Click(form1, "saveAsToolStripMenuItem"),
+                EditorTests.Editor(d =>
+                {
+                    Ui.Click(d, "insertToolStripMenuItem");
+                    Ui.Drop(d, "button1_DragDrop", ncePath);
+                    kept();
+                    ((Button)Ui.Field(typeof(IconAnimeDialog), d, "button1")).PerformClick();
+                    kept();
+                    d.applyBtn.PerformClick();
+                }),
+                Ui.File(bmp), Ui.Message(DialogResult.Yes, messages), Ui.Message(DialogResult.OK, messages),
+                Ui.Message(DialogResult.Yes, messages), Ui.File(ncePath), Ui.Message(DialogResult.OK, messages),
+                Ui.File(saved));
+
+            Assert.StartsWith(Ui.MessageText(0), messages[1]);
+            Assert.StartsWith(Ui.MessageText(0), messages[3]);
+            Assert.Equal(new[] { ncePath }, Directory.GetFiles(nceFolder));
+            Assert.Equal(new[] { "output.xml output.bin", "output.xml output.bin" }, workFiles);
+            //挿入したフレームは残り、シーケンスは 3 フレームの既定のもの
+            byte[] result = File.ReadAllBytes(saved);
+            Assert.Equal(new ArraySegment<byte>(opened, Data.CellPos, 0x400), new ArraySegment<byte>(result, Data.CellPos + 0x200, 0x400));
+            Assert.Equal(new[] { 20, 20 | 1 << 8, 20 | 2 << 8, 0 }, ApplyTests.Sequence(result, 4));
         }
 
         [Fact]

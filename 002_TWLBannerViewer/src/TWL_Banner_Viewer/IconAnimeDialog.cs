@@ -795,9 +795,9 @@ namespace TWL_Banner_Viewer
             outputXmlFile = Form1.outputXml;
             palet0nbfp = Form1.workFolderPath + Form1.palet0Nbfp;
 
-            //xmlファイル作成
+            //xmlファイル作成 (失敗時は palet0.nbfp が無いので、ここで終える)
             if (!CreateOutputXmlFromNce(dragedFilename))
-                retcd = false;
+                return false;
 
             //xmlファイル修正
             CorrectOutputXmlFile(outputXmlPath);
@@ -933,8 +933,8 @@ namespace TWL_Banner_Viewer
 
             if (bmpEnable)
             {
-                //アイコン画像nbfc 表示キャラデータ更新
-                MakeBanner(); 
+                //アイコン画像nbfc 表示キャラデータ更新 (失敗時はダイアログを開いたまま、バックアップを残す)
+                if (!MakeBanner()) return;
                 //pdfファイルの置き換え
                 if (File.Exists(bnrFilepath))
                 {
@@ -1021,10 +1021,10 @@ namespace TWL_Banner_Viewer
         //
         //  引数      : なし
         //
-        //  返値      : なし
+        //  返値      : true 成功 / false 失敗
         //
         //////////////////////////////////////////////////////////////////////////////
-        public void MakeBanner()
+        public bool MakeBanner()
         {
             string BmpFilePath;
             string NbfcFilePath;
@@ -1048,15 +1048,15 @@ namespace TWL_Banner_Viewer
                     }
 
                     //nbfcファイル nbfpファイルの作成
-                    if (!form1.CreateBGFfromBMP(BmpFilePath)) return;
+                    if (!form1.CreateBGFfromBMP(BmpFilePath)) return false;
                 }
             }
             //outputBinファイルの作成
-            CreateSequenceFile();
+            if (!CreateSequenceFile()) return false;
             //nbfsファイルの作成
-            if (!form1.CreateBSF()) return;
+            if (!form1.CreateBSF()) return false;
             //pdfファイルの作成
-            form1.CreateTWLBnr();
+            return form1.CreateTWLBnr();
         }
         //////////////////////////////////////////////////////////////////////////////
         //
@@ -1065,15 +1065,15 @@ namespace TWL_Banner_Viewer
         //
         //  引数      :
         //
-        //  返値      :
+        //  返値      : true 成功 / false 失敗
         //
         //////////////////////////////////////////////////////////////////////////////
-        public void CreateSequenceFile()
+        public bool CreateSequenceFile()
         {
             string outputxmlpath = Form1.workFolderPath + Form1.outputXml;
             if (Form1.isDisplayChanged) CreateOutputDefaultXmlFile(outputxmlpath);
             //outputBinファイル作成
-            form1.CreateOutputBinFile(outputxmlpath);
+            return form1.CreateOutputBinFile(outputxmlpath);
         }
         //////////////////////////////////////////////////////////////////////////////
         //
@@ -1545,11 +1545,12 @@ namespace TWL_Banner_Viewer
                     button9.Enabled = true;
 
                     if (File.Exists(Form1.workFolderPath + Form1.tWLBnrFile)) File.Delete(Form1.workFolderPath + Form1.tWLBnrFile);
-                    if (File.Exists(Form1.workFolderPath + Form1.outputBin)) File.Move(Form1.workFolderPath + Form1.outputBin, oldworkFolderPath + Form1.outputBin);
-                    if (File.Exists(Form1.workFolderPath + Form1.outputXml)) File.Move(Form1.workFolderPath + Form1.outputXml, oldworkFolderPath + Form1.outputXml);
                     Form1.isDisplayChanged = false;
 
                 }
+                //失敗しても output.bin と output.xml は作業フォルダへ戻す
+                if (File.Exists(Form1.workFolderPath + Form1.outputBin)) File.Move(Form1.workFolderPath + Form1.outputBin, oldworkFolderPath + Form1.outputBin);
+                if (File.Exists(Form1.workFolderPath + Form1.outputXml)) File.Move(Form1.workFolderPath + Form1.outputXml, oldworkFolderPath + Form1.outputXml);
                 DeleteFiles();
                 Form1.workFolderPath = oldworkFolderPath;
             }
@@ -1622,14 +1623,15 @@ namespace TWL_Banner_Viewer
                         button9.Enabled = true;
 
                         if (File.Exists(Form1.workFolderPath + Form1.tWLBnrFile))File.Delete(Form1.workFolderPath + Form1.tWLBnrFile);
-                        if (File.Exists(Form1.workFolderPath + Form1.outputBin)) File.Move(Form1.workFolderPath + Form1.outputBin, oldworkFolderPath + Form1.outputBin);
-                        if (File.Exists(Form1.workFolderPath + Form1.outputXml)) File.Move(Form1.workFolderPath + Form1.outputXml, oldworkFolderPath + Form1.outputXml);
+                        Form1.isDisplayChanged = false;
                     }
+                    //失敗しても output.bin と output.xml は作業フォルダへ戻す
+                    if (File.Exists(Form1.workFolderPath + Form1.outputBin)) File.Move(Form1.workFolderPath + Form1.outputBin, oldworkFolderPath + Form1.outputBin);
+                    if (File.Exists(Form1.workFolderPath + Form1.outputXml)) File.Move(Form1.workFolderPath + Form1.outputXml, oldworkFolderPath + Form1.outputXml);
                     DeleteFiles();
 
                     Form1.workFolderPath = oldworkFolderPath;
                     fileStream.Close();
-                    Form1.isDisplayChanged = false;
                 }
             }
         }
@@ -1788,8 +1790,8 @@ namespace TWL_Banner_Viewer
             {
                 if (!OverWrite(i)) return; //オーバーライト実行
                 form1.SetMaxCharaIDFromPicBox();
+                Form1.isDisplayChanged = true;
             }
-            Form1.isDisplayChanged = true;
         }
         private bool OverWrite(int i)
         {
@@ -1958,7 +1960,7 @@ namespace TWL_Banner_Viewer
                     return;
                 }
                 form1.SetMaxCharaIDFromPicBox();
-
+                Form1.isDisplayChanged = true;
             }
             for (orgindex = 0; orgindex < 8; orgindex++)
             {
@@ -1972,7 +1974,6 @@ namespace TWL_Banner_Viewer
                     }
                 }
             }
-            Form1.isDisplayChanged = true;
         }
         //////////////////////////////////////////////////////////////////////////////
         //
